@@ -1,0 +1,71 @@
+using GraphQL.Language.AST;
+using GraphQL.Resolvers;
+using GraphQL.Types;
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
+using Sellaro.GraphQL.Query;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Linq.Dynamic.Core;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+
+namespace Sellaro.GraphQL
+{
+    public class MethodCallFieldResolver : IFieldResolver
+    {
+        private readonly IHttpContextAccessor _httpContextAccessor;
+        private readonly MethodInfo _methodInfo;
+        private readonly ILogger _logger;
+
+        public MethodCallFieldResolver(
+            IHttpContextAccessor httpContextAccessor,
+            MethodInfo methodInfo,
+            ILoggerFactory loggerFactory)
+        {
+            _httpContextAccessor = httpContextAccessor;
+            _methodInfo = methodInfo;
+            _logger = loggerFactory.CreateLogger<MethodCallFieldResolver>();
+        }
+
+        public virtual object Resolve(ResolveFieldContext context)
+        {
+            try
+            {
+                var methodInfo = _methodInfo;
+                var service = _httpContextAccessor.HttpContext.RequestServices.GetRequiredService(methodInfo.ReflectedType);
+                var parameterValues = new List<object>();
+                var parameters = methodInfo.GetParameters();
+                foreach (var parameter in parameters)
+                {
+                    var value = GetArgument(context, parameter);
+
+                    parameterValues.Add(value);
+                }
+
+                var result = methodInfo.Invoke(service, parameterValues.ToArray());
+
+                return result;
+            }
+            catch (Exception ex)
+            {
+                _logger.LogError(ex, "fail to execute method " + _methodInfo.DeclaringType.Name + "::" + _methodInfo.Name);
+                throw;
+            }
+        }
+
+        private static object GetArgument(ResolveFieldContext context, ParameterInfo parameter)
+        {
+            var value = context.GetArgument(parameter.ParameterType, parameter.Name, null);
+
+            if (value != null)
+            {
+                return value;
+            }
+
+            return (context.Source as GraphQLMethodCallContextWarpper).GetArgument(parameter.ParameterType, parameter.Name);
+        }
+    }
+}
