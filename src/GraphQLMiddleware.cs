@@ -1,8 +1,8 @@
 using GraphQL;
 using GraphQL.DataLoader;
-using GraphQL.Http;
 using GraphQL.Types;
 using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Http.Features;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Options;
 using Sellaro.Utility;
@@ -21,13 +21,13 @@ namespace Sellaro.GraphQL
         private readonly RequestDelegate _next;
         private readonly IOptionsMonitor<GraphQLSettings<TSchema>> _settings;
         private readonly IDocumentExecuter _executer;
-        private readonly IDocumentWriter _writer;
+        private readonly IGraphQLSerializer _writer;
 
         public GraphQLMiddleware(
             RequestDelegate next,
           IOptionsMonitor<GraphQLSettings<TSchema>> settings,
             IDocumentExecuter executer,
-            IDocumentWriter writer)
+            IGraphQLSerializer writer)
         {
             _next = next;
             _settings = settings;
@@ -54,6 +54,8 @@ namespace Sellaro.GraphQL
 
         private async Task ExecuteAsync(HttpContext context, ISchema schema)
         {
+            // The body is read synchronously below, which ASP.NET Core refuses unless allowed.
+            context.Features.Get<IHttpBodyControlFeature>()?.AllowSynchronousIO = true;
             var request = Deserialize<GraphQLRequest>(context.Request.Body);
 
             var result = await _executer.ExecuteAsync(s =>
@@ -61,8 +63,8 @@ namespace Sellaro.GraphQL
                 s.Schema = schema;
                 s.Query = request.Query;
                 s.OperationName = request.OperationName;
-                s.Inputs = request.Variables.ToInputs();
-                s.ValidationRules = global::GraphQL.Validation.DocumentValidator.CoreRules();
+                s.Variables = _writer.ReadNode<Inputs>(request.Variables);
+                s.ValidationRules = global::GraphQL.Validation.DocumentValidator.CoreRules;
                 s.Listeners.Add(context.RequestServices.GetRequiredService<DataLoaderDocumentListener>());
             });
 
@@ -71,14 +73,12 @@ namespace Sellaro.GraphQL
 
         private async Task WriteResponseAsync(HttpContext context, ExecutionResult result)
         {
-            var json = await _writer.WriteAsync(result).AnyContext();
-
             context.Response.ContentType = "application/json";
             context.Response.StatusCode = result.Errors?.Any() == true
                 ? 400
                 : 200;
 
-            await context.Response.Body.WriteAsync(json.Result.Array, json.Result.Offset, json.Result.Count);
+            await _writer.WriteAsync(context.Response.Body, result).AnyContext();
         }
 
         public static T Deserialize<T>(Stream s)

@@ -1,4 +1,4 @@
-using GraphQL.Language.AST;
+using GraphQL;
 using GraphQL.Resolvers;
 using GraphQL.Types;
 using Microsoft.AspNetCore.Http;
@@ -11,6 +11,7 @@ using System.Linq;
 using System.Linq.Dynamic.Core;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
 
 namespace Sellaro.GraphQL
 {
@@ -30,7 +31,12 @@ namespace Sellaro.GraphQL
             _logger = loggerFactory.CreateLogger<MethodCallFieldResolver>();
         }
 
-        public virtual object Resolve(ResolveFieldContext context)
+        public ValueTask<object> ResolveAsync(IResolveFieldContext context)
+        {
+            return new ValueTask<object>(Resolve(context));
+        }
+
+        public virtual object Resolve(IResolveFieldContext context)
         {
             try
             {
@@ -56,7 +62,7 @@ namespace Sellaro.GraphQL
             }
         }
 
-        private static object GetArgument(ResolveFieldContext context, ParameterInfo parameter)
+        private static object GetArgument(IResolveFieldContext context, ParameterInfo parameter)
         {
             var value = context.GetArgument(parameter.ParameterType, parameter.Name, null);
 

@@ -1,10 +1,12 @@
 using GraphQL;
 using GraphQL.DataLoader;
-using GraphQL.Http;
+using GraphQL.MicrosoftDI;
+using GraphQL.NewtonsoftJson;
 using GraphQL.Types;
 using GraphQL.Utilities;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
+using Sellaro.GraphQL.Utility;
 using System;
 
 namespace Sellaro.GraphQL
@@ -14,17 +16,15 @@ namespace Sellaro.GraphQL
         public static IServiceCollection AddGraphQL<TSchema>(this IServiceCollection  services, Action<GraphQLSettings<TSchema>> configure)
           where TSchema : class, ISchema
         {
-            GraphTypeTypeRegistry.Register(typeof(Guid), typeof(StringGraphType));
-            GraphTypeTypeRegistry.Register(typeof(byte[]),typeof(StringGraphType));
-
             services.Configure<GraphQLSettings<TSchema>>(configure);
             services.AddSingleton<IDocumentExecuter, DocumentExecuter>();
-            services.AddSingleton<IDocumentWriter, DocumentWriter>();
+            services.AddSingleton<IGraphQLSerializer, GraphQLSerializer>();
             services.AddSingleton<IDataLoaderContextAccessor, DataLoaderContextAccessor>();
             services.AddSingleton<DataLoaderDocumentListener>();
-            services.AddSingleton<TSchema>();
-
-            services.AddSingleton<IDependencyResolver>(s => new FuncDependencyResolver(t => ActivatorUtilities.CreateInstance(s, t)));
+            services.AddSingleton<ObjectGraphTypeBuilder>();
+            // Every graph type is created through the services, so that the ones that ask for an
+            // ObjectGraphTypeBuilder get it.
+            services.AddSingleton(s => ActivatorUtilities.CreateInstance<TSchema>(new SelfActivatingServiceProvider(s)));
 
             return services;
         }

@@ -14,7 +14,7 @@ namespace Sellaro.GraphQL.Query
         {
         }
 
-        public override object Resolve(ResolveFieldContext context)
+        public override object Resolve(IResolveFieldContext context)
         {
             var result = base.Resolve(context);
 

@@ -2,7 +2,7 @@ using System;
 
 namespace Sellaro.GraphQL.Query
 {
-    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Parameter)]
+    [AttributeUsage(AttributeTargets.Method | AttributeTargets.Field | AttributeTargets.Parameter)]
     public class GraphQLQueryAttribute : Attribute
     {
         public GraphQLQueryAttribute(Type itemType)

@@ -1,3 +1,4 @@
+using GraphQL;
 using GraphQL.Resolvers;
 using GraphQL.Types;
 using Microsoft.AspNetCore.Http;
@@ -15,7 +16,7 @@ namespace Sellaro.GraphQL.Query
         {
         }
 
-        public override object Resolve(ResolveFieldContext context)
+        public override object Resolve(IResolveFieldContext context)
         {
             var result = base.Resolve(context);
 

@@ -29,6 +29,14 @@ namespace Sellaro.GraphQL.Utility
         }
 
         /// <summary>
+        /// True only for Nullable&lt;X&gt;.
+        /// </summary>
+        public static bool IsNullable(this Type type)
+        {
+            return Nullable.GetUnderlyingType(type) != null;
+        }
+
+        /// <summary>
         /// 判断方法参数是否是 必填的
         /// </summary>
         /// <param name="parameterInfo"></param>

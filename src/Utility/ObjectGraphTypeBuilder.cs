@@ -12,6 +12,7 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Logging;
 using Sellaro.DependencyInjection;
 using Sellaro.GraphQL.Query;
+using GraphQLAttribute = Sellaro.GraphQL.Query.GraphQLAttribute;
 
 namespace Sellaro.GraphQL.Utility
 {
@@ -33,13 +34,6 @@ namespace Sellaro.GraphQL.Utility
             _serviceProvider = serviceProvider;
             _valueFormatterFactory = valueFormatterFactory;
             _loggerFactory = loggerFactory;
-        }
-
-        // Constructors
-        private ObjectGraphTypeBuilder()
-        {
-            //Note: 当 GraphQLType 为 byte[]* 类型时, 不做特殊处理 GraphQL 会抛出 NotSupportedException 异常.
-            GraphTypeTypeRegistry.Register(typeof(byte[]), typeof(StringGraphType));
         }
 
         // Methods

@@ -1,6 +1,6 @@
 using System;
 using GraphQL;
-using GraphQL.Language.AST;
+using GraphQLParser.AST;
 using GraphQL.Types;
 
 namespace Sellaro.GraphQL.Utility
@@ -11,7 +11,7 @@ namespace Sellaro.GraphQL.Utility
     /// 1. ParseValue 时, 支持枚举类型对应的数字类型值.
     /// 2. Serialize 时, 输出的值按 GraphQL 的规则修改大小写.
     /// </summary>
-    public class SellaroEnumerationGraphType<T> : GraphQL.Types.EnumerationGraphType<T>
+    public class SellaroEnumerationGraphType<T> : EnumerationGraphType<T> where T : Enum
     {
         /// <summary>
         /// Strings go through the base name lookup, and values already of type T are returned
@@ -45,14 +45,9 @@ namespace Sellaro.GraphQL.Utility
             return base.ChangeEnumCase(val);
         }
 
-        public override object ParseLiteral(IValue value)
+        public override object ParseLiteral(GraphQLValue value)
         {
             return base.ParseLiteral(value);
-        }
-
-        public override string CollectTypes(TypeCollectionContext context)
-        {
-            return base.CollectTypes(context);
         }
 
         /// <summary>
