@@ -268,7 +268,13 @@ namespace Sellaro.GraphQL.Utility
                     Type = queryGraphObjectType,
                     Arguments = queryArguments,
                     ResolvedType = (IGraphType)Activator.CreateInstance(queryGraphObjectType, httpContextAccessor, methodInfo, _loggerFactory),
-                    Resolver = new FuncFieldResolver<object>(ctx => new GraphQLMethodCallContextWarpper((type, name) => ctx.GetArgument(type, name)))
+                    // The context is reused once the field has resolved, so the arguments are read
+                    // from a copy when list and count resolve.
+                    Resolver = new FuncFieldResolver<object>(ctx =>
+                    {
+                        var copy = ctx.Copy();
+                        return new GraphQLMethodCallContextWarpper((type, name) => copy.GetArgument(type, name));
+                    })
                 };
                 complexGraphType.AddField(fieldType);
                 return;
