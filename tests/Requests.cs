@@ -18,5 +18,16 @@ namespace Sellaro.GraphQL.Tests
             var response = await client.PostAsync(path, new StringContent(json, Encoding.UTF8, "application/json"));
             return (response.StatusCode, JObject.Parse(await response.Content.ReadAsStringAsync()));
         }
+
+        /// <summary>
+        /// Adds a product through the example's addProduct and gives its answer.
+        /// </summary>
+        public static async Task<JToken> AddProductAsync(this HttpClient client, string name, decimal price, string color = "RED")
+        {
+            var (_, body) = await client.PostAsync(
+                "query($name: String!, $price: Decimal) { addProduct(product: {name: $name, price: $price, color: " + color + "}) { id name price_fmt color } }",
+                new { name, price });
+            return body["data"]["addProduct"];
+        }
     }
 }
