@@ -27,12 +27,14 @@ namespace Sellaro.GraphQL.Tests
             var (_, body) = await client.PostAsync(@"{
                 all: products { count list { name } }
                 page: products { list(pageInfo: {pageIndex: 2, pageSize: 1, sorts: [""price desc""]}) { name } }
+                sorted: products { list(pageInfo: {pageIndex: 1, pageSize: 3, sorts: [""price desc"", ""name""]}) { name } }
                 filtered: products(name: ""Ch"") { count list { name } } }");
 
             var data = body["data"];
             Assert.Equal(3, (int)data["all"]["count"]);
             Assert.Equal(new[] { "Chair", "Table", "Chest" }, data["all"]["list"].Select(x => (string)x["name"]));
             Assert.Equal(new[] { "Chest" }, data["page"]["list"].Select(x => (string)x["name"]));
+            Assert.Equal(new[] { "Table", "Chest", "Chair" }, data["sorted"]["list"].Select(x => (string)x["name"]));
             Assert.Equal(2, (int)data["filtered"]["count"]);
             Assert.Equal(new[] { "Chair", "Chest" }, data["filtered"]["list"].Select(x => (string)x["name"]));
         }

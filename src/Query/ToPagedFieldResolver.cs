@@ -32,13 +32,14 @@ namespace Sellaro.GraphQL.Query
 
                 if (pageInfo.Sorts != null)
                 {
+                    IOrderedQueryable<TResult> ordered = null;
                     foreach (var item in pageInfo.Sorts)
                     {
                         if (!IsPropertySort(item))
                         {
                             throw new ArgumentException("Invalid sort expression: " + item, nameof(PageInfo.Sorts));
                         }
-                        queryable = queryable.OrderBy(item);
+                        queryable = ordered = ordered == null ? queryable.OrderBy(item) : ordered.ThenBy(item);
                     }
                 }
 
