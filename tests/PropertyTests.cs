@@ -27,6 +27,7 @@ namespace Sellaro.GraphQL.Tests
             Assert.Equal(typeof(IntGraphType), target.GetField("Code").Type);
             Assert.Equal(typeof(NonNullGraphType<StringGraphType>), target.GetField("Name").Type);
             Assert.Equal(typeof(StringGraphType), target.GetField("Note").Type);
+            Assert.Equal(typeof(NonNullGraphType<DecimalGraphType>), target.GetField("Price").Type);
             Assert.Equal(typeof(StringGraphType), target.GetField("Price_fmt").Type);
         }
 

@@ -25,7 +25,7 @@ namespace Sellaro.GraphQL.Tests
         public static async Task<JToken> AddProductAsync(this HttpClient client, string name, decimal price, string color = "RED")
         {
             var (_, body) = await client.PostAsync(
-                "query($name: String!, $price: Decimal) { addProduct(product: {name: $name, price: $price, color: " + color + "}) { id name price_fmt color } }",
+                "query($name: String!, $price: Decimal!) { addProduct(product: {name: $name, price: $price, color: " + color + "}) { id name price_fmt color } }",
                 new { name, price });
             return body["data"]["addProduct"];
         }

@@ -68,7 +68,7 @@ namespace Sellaro.GraphQL.Utility
                 return true;
             }
 
-            if (propertyInfo.PropertyType.IsByRef)
+            if (propertyInfo.PropertyType.IsValueType && !propertyInfo.PropertyType.IsNullable())
             {
                 return true;
             }
