@@ -26,10 +26,11 @@ namespace Sellaro.GraphQL.Tests
             var client = factory.CreateClient();
 
             var added = await client.AddProductAsync("Chair", 12.5m, "GREEN");
-            var (_, body) = await client.PostAsync("{ product(id: 1) { id name } }");
+            var (_, body) = await client.PostAsync("{ __typename product(id: 1) { id name } }");
 
             Assert.Equal(1, (int)added["id"]);
             Assert.Equal("Chair", (string)body["data"]["product"]["name"]);
+            Assert.Equal(nameof(ProductService), (string)body["data"]["__typename"]);
         }
 
         [Fact]

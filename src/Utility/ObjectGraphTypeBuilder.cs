@@ -209,8 +209,8 @@ namespace Sellaro.GraphQL.Utility
         public void BuildMethods<TGraphType>(TGraphType target, Type targetType, IHttpContextAccessor httpContextAccessor)
             where TGraphType : GraphType, IComplexGraphType
         {
-            // Every call sets the same fixed name, overwriting any name the target already had.
-            target.Name = nameof(GraphType);
+            // The target is named after the service type whose methods it takes.
+            target.Name = targetType.Name;
             // Only public instance methods declared on targetType itself are taken; inherited and
             // static methods are left out.
             var methods = targetType.GetMethods(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public);
