@@ -18,8 +18,8 @@ namespace Sellaro.GraphQL.Tests
             var (_, body) = await client.PostAsync(
                 "query($color: Color) { addProduct(product: {name: \"Lamp\", price: 3, color: $color}) { color } }", new { color = 2 });
 
-            Assert.Equal((int)Color.Blue, (int)byName["color"]);
-            Assert.Equal((int)Color.Green, (int)body["data"]["addProduct"]["color"]);
+            Assert.Equal("BLUE", (string)byName["color"]);
+            Assert.Equal("GREEN", (string)body["data"]["addProduct"]["color"]);
         }
 
         [Fact]
@@ -28,7 +28,7 @@ namespace Sellaro.GraphQL.Tests
             var type = new SellaroEnumerationGraphType<Color>();
 
             Assert.Equal("GREEN", type.Serialize(2));
-            Assert.Equal(Color.Green, type.Serialize(Color.Green));
+            Assert.Equal("GREEN", type.Serialize(Color.Green));
         }
     }
 }

@@ -14,8 +14,7 @@ namespace Sellaro.GraphQL.Utility
     public class SellaroEnumerationGraphType<T> : EnumerationGraphType<T> where T : Enum
     {
         /// <summary>
-        /// Strings go through the base name lookup, and values already of type T are returned
-        /// unchanged. Anything else is converted to long and mapped onto T, e.g. 2 becomes the
+        /// Strings and values already of type T go through the base name lookup. Anything else is converted to long and mapped onto T, e.g. 2 becomes the
         /// member whose value is 2. Non-numeric input throws from Convert.ToInt64.
         /// </summary>
         public override object Serialize(object value)
@@ -32,7 +31,7 @@ namespace Sellaro.GraphQL.Utility
             // 枚举类型
             if (value is T enumValue)
             {
-                return enumValue;
+                return base.Serialize(enumValue);
             }
             // 其他类型, 如果是数字, 强转
             var longNumber = Convert.ToInt64(value);
