@@ -46,9 +46,10 @@ namespace Sellaro.GraphQL.Tests
             app.UseGraphQL<OptionalsSchema>();
             await app.StartAsync();
 
-            var (_, body) = await app.GetTestClient().PostAsync("{ greet }");
+            var (_, body) = await app.GetTestClient().PostAsync("{ greet twice }");
 
             Assert.Equal("hello nobody", (string)body["data"]["greet"]);
+            Assert.Equal(42, (int)body["data"]["twice"]);
             var query = app.Services.GetRequiredService<OptionalsSchema>().Query;
             Assert.Equal(typeof(StringGraphType), query.GetField("greet").Arguments.Find("name").Type);
             Assert.False(query.HasField("skipped"));
@@ -68,6 +69,9 @@ namespace Sellaro.GraphQL.Tests
         {
             [GraphQL(typeof(StringGraphType))]
             public string Greet(string name = null) => "hello " + (name ?? "nobody");
+
+            [GraphQL(typeof(IntGraphType))]
+            public int Twice(int value = 21) => value * 2;
 
             [GraphQL(typeof(StringGraphType))]
             public string Skipped(NewProduct product = null) => product?.Name;
