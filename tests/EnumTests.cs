@@ -16,7 +16,7 @@ namespace Sellaro.GraphQL.Tests
 
             var byName = await client.AddProductAsync("Chair", 1m, "BLUE");
             var (_, body) = await client.PostAsync(
-                "query($color: Color) { addProduct(product: {name: \"Lamp\", price: 3, color: $color}) { color } }", new { color = 2 });
+                "query($color: Color!) { addProduct(product: {name: \"Lamp\", price: 3, color: $color}) { color } }", new { color = 2 });
 
             Assert.Equal("BLUE", (string)byName["color"]);
             Assert.Equal("GREEN", (string)body["data"]["addProduct"]["color"]);

@@ -23,12 +23,13 @@ namespace Sellaro.GraphQL.Tests
 
             builder.BuildProperties(target, new FieldsContext { ExcludedProperties = new[] { "Secret" } });
 
-            Assert.Equal(new[] { "Code", "Name", "Note", "Price", "Price_fmt" }, target.Fields.Select(x => x.Name));
+            Assert.Equal(new[] { "Code", "Name", "Note", "Price", "Price_fmt", "Color" }, target.Fields.Select(x => x.Name));
             Assert.Equal(typeof(IntGraphType), target.GetField("Code").Type);
             Assert.Equal(typeof(NonNullGraphType<StringGraphType>), target.GetField("Name").Type);
             Assert.Equal(typeof(StringGraphType), target.GetField("Note").Type);
             Assert.Equal(typeof(NonNullGraphType<DecimalGraphType>), target.GetField("Price").Type);
             Assert.Equal(typeof(StringGraphType), target.GetField("Price_fmt").Type);
+            Assert.Equal(typeof(NonNullGraphType<SellaroEnumerationGraphType<Color>>), target.GetField("Color").Type);
         }
 
         [Fact]
@@ -50,6 +51,7 @@ namespace Sellaro.GraphQL.Tests
             [DisplayFormat(DataFormatString = "{0:0.0}")]
             public decimal Price { get; set; }
             public int Total => 1;
+            public Color Color { get; set; }
         }
     }
 }

@@ -192,6 +192,10 @@ namespace Sellaro.GraphQL.Utility
                 // Enums go through SellaroEnumerationGraphType, so numeric input values are
                 // accepted.
                 graphType = typeof(SellaroEnumerationGraphType<>).MakeGenericType(fieldType);
+                if (isRequired)
+                {
+                    graphType = typeof(NonNullGraphType<>).MakeGenericType(graphType);
+                }
             }
             else
             {
