@@ -14,8 +14,9 @@ namespace Sellaro.GraphQL.Utility
     public class SellaroEnumerationGraphType<T> : EnumerationGraphType<T> where T : Enum
     {
         /// <summary>
-        /// Strings and values already of type T go through the base name lookup. Anything else is converted to long and mapped onto T, e.g. 2 becomes the
-        /// member whose value is 2. Non-numeric input throws from Convert.ToInt64.
+        /// Strings and values already of type T go through the base name lookup. Anything else
+        /// is converted to long and mapped onto T, e.g. 2 becomes the member whose value is 2.
+        /// Non-numeric input throws from Convert.ToInt64.
         /// </summary>
         public override object Serialize(object value)
         {
