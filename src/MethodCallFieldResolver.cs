@@ -71,7 +71,7 @@ namespace Sellaro.GraphQL
                 return value;
             }
 
-            return (context.Source as GraphQLMethodCallContextWarpper)?.GetArgument(parameter.ParameterType, parameter.Name)
+            return (context.Source as GraphQLMethodCallContextWrapper)?.GetArgument(parameter.ParameterType, parameter.Name)
                 ?? (parameter.HasDefaultValue ? parameter.DefaultValue : null);
         }
     }

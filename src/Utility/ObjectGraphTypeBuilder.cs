@@ -277,7 +277,7 @@ namespace Sellaro.GraphQL.Utility
                     Resolver = new FuncFieldResolver<object>(ctx =>
                     {
                         var copy = ctx.Copy();
-                        return new GraphQLMethodCallContextWarpper((type, name) => copy.GetArgument(type, name));
+                        return new GraphQLMethodCallContextWrapper((type, name) => copy.GetArgument(type, name));
                     })
                 };
                 complexGraphType.AddField(fieldType);

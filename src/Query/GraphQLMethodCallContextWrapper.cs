@@ -2,7 +2,7 @@ using System;
 
 namespace Sellaro.GraphQL.Query
 {
-    internal class GraphQLMethodCallContextWarpper
+    internal class GraphQLMethodCallContextWrapper
     {
         private readonly Func<Type, string, object> _argumentGetter;
 
@@ -11,7 +11,7 @@ namespace Sellaro.GraphQL.Query
             return _argumentGetter(argumentType, key);
         }
 
-        public GraphQLMethodCallContextWarpper(Func<Type, string, object> argumentGetter)
+        public GraphQLMethodCallContextWrapper(Func<Type, string, object> argumentGetter)
         {
             _argumentGetter = argumentGetter;
         }
