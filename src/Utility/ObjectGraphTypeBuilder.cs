@@ -141,11 +141,11 @@ namespace Sellaro.GraphQL.Utility
                 var parameterExp = Expression.Parameter(typeof(T), "x");
                 // The lambda looks up the formatter holder by property name at resolve time. For
                 // that reason the holder must be registered under the same name below.
-                var methodExp = Expression.Call(typeof(MyClass<T>).GetMethod("GetInstanceValue"), Expression.Constant(propInfo.Name), parameterExp);
+                var methodExp = Expression.Call(typeof(PropertyFormatterHolder<T>).GetMethod("GetInstanceValue"), Expression.Constant(propInfo.Name), parameterExp);
                 // The holder table is static per T and keyed only by property name. A later build
                 // for the same T and property replaces the earlier formatter for every field that
                 // uses this key.
-                MyClass<T>.InstanceHolders[propInfo.Name] = new MyClass<T>(formatter, _serviceProvider, propInfo);
+                PropertyFormatterHolder<T>.InstanceHolders[propInfo.Name] = new PropertyFormatterHolder<T>(formatter, _serviceProvider, propInfo);
                 var lambdaExpression = Expression.Lambda<Func<T, object>>(
                     Expression.Convert(methodExp, typeof(object)),
                     parameterExp
@@ -335,19 +335,19 @@ namespace Sellaro.GraphQL.Utility
             public Expression<Func<T, object>> LambdaExpression { get; set; }
         }
 
-        public class MyClass<T>
+        public class PropertyFormatterHolder<T>
         {
             /// <summary>
             /// Shared across all builds for the same T; keys are property names.
             /// </summary>
-            public static Dictionary<string, MyClass<T>> InstanceHolders { get; set; } = new Dictionary<string, MyClass<T>>();
+            public static Dictionary<string, PropertyFormatterHolder<T>> InstanceHolders { get; set; } = new Dictionary<string, PropertyFormatterHolder<T>>();
 
             private readonly IValueFormatter _valueFormatter;
             private Func<T, object> _getValue;
             private readonly IServiceProvider _serviceProvider;
             private readonly string _propertyName;
 
-            public MyClass(IValueFormatter valueFormatter, IServiceProvider serviceProvider, PropertyInfo propertyInfo)
+            public PropertyFormatterHolder(IValueFormatter valueFormatter, IServiceProvider serviceProvider, PropertyInfo propertyInfo)
             {
                 _valueFormatter = valueFormatter;
                 _serviceProvider = serviceProvider;
