@@ -23,12 +23,10 @@ namespace Sellaro.GraphQL.Utility
     /// </summary>
     public class ObjectGraphTypeBuilder : ISingletonDependency, IDisposable
     {
-        // Fields
         private readonly IServiceProvider _serviceProvider;
         private readonly IValueFormatterFactory _valueFormatterFactory;
         private readonly ILoggerFactory _loggerFactory;
 
-        // Constructor
         public ObjectGraphTypeBuilder(IServiceProvider serviceProvider, IValueFormatterFactory valueFormatterFactory, ILoggerFactory loggerFactory)
         {
             _serviceProvider = serviceProvider;
@@ -36,7 +34,6 @@ namespace Sellaro.GraphQL.Utility
             _loggerFactory = loggerFactory;
         }
 
-        // Methods
         public void BuildProperties<T>(ComplexGraphType<T> target)
         {
             BuildProperties<T>(target, new FieldsContext());
@@ -265,7 +262,6 @@ namespace Sellaro.GraphQL.Utility
                 // Assumes the return type is generic, such as IQueryable<X>. A non-generic
                 // IQueryable return has no generic argument at index 0.
                 var queryGraphObjectType = typeof(QueryableGraphObjectType<,>).MakeGenericType(methodInfo.ReturnType.GetGenericArguments()[0], methodAttr.ItemType);
-                var complexGraphType = target as IComplexGraphType;
                 var fieldType = new FieldType()
                 {
                     Name = methodAttr.Name ?? methodInfo.Name.ToCamelCase(),
@@ -280,7 +276,7 @@ namespace Sellaro.GraphQL.Utility
                         return new GraphQLMethodCallContextWrapper((type, name) => copy.GetArgument(type, name));
                     })
                 };
-                complexGraphType.AddField(fieldType);
+                target.AddField(fieldType);
                 return;
             }
             else
@@ -297,7 +293,7 @@ namespace Sellaro.GraphQL.Utility
                 {
                     graphType = typeof(ResultGraphObjectType<>).MakeGenericType(methodInfo.ReturnType);
                 }
-                (target as IComplexGraphType).AddField(new FieldType()
+                target.AddField(new FieldType()
                 {
                     Name = methodAttr.Name ?? methodInfo.Name.ToCamelCase(),
                     Type = graphType,
