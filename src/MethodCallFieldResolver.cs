@@ -40,10 +40,9 @@ namespace Sellaro.GraphQL
         {
             try
             {
-                var methodInfo = _methodInfo;
-                var service = _httpContextAccessor.HttpContext.RequestServices.GetRequiredService(methodInfo.ReflectedType);
+                var service = _httpContextAccessor.HttpContext.RequestServices.GetRequiredService(_methodInfo.ReflectedType);
                 var parameterValues = new List<object>();
-                var parameters = methodInfo.GetParameters();
+                var parameters = _methodInfo.GetParameters();
                 foreach (var parameter in parameters)
                 {
                     var value = GetArgument(context, parameter);
@@ -51,9 +50,7 @@ namespace Sellaro.GraphQL
                     parameterValues.Add(value);
                 }
 
-                var result = methodInfo.Invoke(service, parameterValues.ToArray());
-
-                return result;
+                return _methodInfo.Invoke(service, parameterValues.ToArray());
             }
             catch (Exception ex)
             {

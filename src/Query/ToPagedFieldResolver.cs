@@ -43,8 +43,7 @@ namespace Sellaro.GraphQL.Query
                     }
                 }
 
-                var dataList = queryable.Skip((pageInfo.PageIndex - 1) * pageInfo.PageSize).Take(pageInfo.PageSize).ToList();
-                return dataList;
+                return queryable.Skip((pageInfo.PageIndex - 1) * pageInfo.PageSize).Take(pageInfo.PageSize).ToList();
             }
 
             return result;

@@ -108,14 +108,13 @@ namespace Sellaro.GraphQL.Utility
                 Expression.Convert(Expression.Property(parameterExp, propInfo), typeof(object)),
                 parameterExp
             );
-            var column = new BuildingFieldInfo<T>()
+            return new BuildingFieldInfo<T>()
             {
                 FieldName = propInfo.Name,
                 FieldType = propInfo.PropertyType,
                 LambdaExpression = lambdaExpression,
                 IsRequired = propInfo.IsRequired()
             };
-            return column;
         }
 
         /// <summary>
@@ -147,14 +146,13 @@ namespace Sellaro.GraphQL.Utility
                     Expression.Convert(methodExp, typeof(object)),
                     parameterExp
                 );
-                var column = new BuildingFieldInfo<T>()
+                return new BuildingFieldInfo<T>()
                 {
                     FieldName = propInfo.Name + "_fmt",
                     FieldType = typeof(string),
                     LambdaExpression = lambdaExpression,
                     IsRequired = false
                 };
-                return column;
             }
             catch (Exception ex)
             {
