@@ -75,8 +75,8 @@ namespace Sellaro.GraphQL
         {
             context.Response.ContentType = "application/json";
             context.Response.StatusCode = result.Errors?.Any() == true
-                ? 400
-                : 200;
+                ? StatusCodes.Status400BadRequest
+                : StatusCodes.Status200OK;
 
             await _writer.WriteAsync(context.Response.Body, result).AnyContext();
         }
